@@ -64,6 +64,26 @@ namespace IIS_DB
 
         public string GetSystemRootPath()
         {
+            return GetSystemItem("wwwroot");
+        }
+
+        public string GetSystemDefaultDoc()
+        {
+            return GetSystemItem("defaultdoc");
+        }
+
+        public string GetSqlServerInstance()
+        {
+            return GetSystemItem("sqlinstance");
+        }
+
+        public string GetSqlServerDirPath()
+        {
+            return GetSystemItem("sqlpath");
+        }
+
+        private string GetSystemItem(String strItem)
+        {
             String strRet = "";
             try
             {
@@ -72,7 +92,7 @@ namespace IIS_DB
                 DataTable dt = new DataTable();
                 comm.Fill(dt);
                 DataRow dr = dt.Rows[0];
-                strRet = dr["wwwroot"].ToString();
+                strRet = dr[strItem].ToString();
             }
             catch (System.Exception e)
             {
@@ -94,6 +114,52 @@ namespace IIS_DB
                 if (iRet > 0)
                 {
                     strRet = "添加成功";
+                }
+            }
+            catch (System.Exception e)
+            {
+                strRet = e.Message.ToString() + "失败";
+            }
+            return strRet;
+        }
+
+        public string SetDBItem(String strSql)
+        {
+            String strRet = OptDBItem(strSql);
+            if (strRet == "添加成功")
+            {
+                strRet = "修改成功";
+            }
+            return strRet;
+        }
+
+        public string IsPool(String strPoolName)
+        {
+            return IsTableItem("welmevan_pool", "poolName", strPoolName);
+        }
+
+        public string IsSite(String strSiteName)
+        {
+            return IsTableItem("welmevan_host", "iisid", strSiteName);
+        }
+
+        private string IsTableItem(String strTable, String strItem, String strValue)
+        {
+            String strRet = "0";
+            try
+            {
+                String strSql = "select * from " + strTable;
+                OleDbDataAdapter comm = new OleDbDataAdapter(strSql, oleDb);
+                DataTable dt = new DataTable();
+                comm.Fill(dt);
+
+                foreach (DataRow dr in dt.Rows)
+                {
+                    if (dr[strItem].ToString() == strValue)
+                    {
+                        strRet = "1";
+                        break;
+                    }
                 }
             }
             catch (System.Exception e)
