@@ -472,7 +472,7 @@ namespace IIS_DB
             int count;
             for (count = 0; count < serverCacheCollection.Count; count++)
             {
-                lgValue = (long)serverCacheCollection[count].GetAttributeValue("statusCode");
+                lgValue = Convert.ToInt64(serverCacheCollection[count].GetAttributeValue("statusCode"));
                 if (lgValue == 404)
                 {
                     serverCacheCollection.RemoveAt(count);

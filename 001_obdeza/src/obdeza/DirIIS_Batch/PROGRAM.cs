@@ -264,7 +264,7 @@ namespace IIS_DB
             }
 
 
-            string strFilePath = AppDomain.CurrentDomain.BaseDirectory + "\\results.ini";
+            string strFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "results.ini");
             string strReturn = ObrovikFile.SetFileData(strFilePath, strResult, false);
             int iLen = strReturn.Length;
         }

@@ -115,7 +115,7 @@ namespace IIS_DB
                 //OBROVIK_GetSiteInfo
                 case "8":
                     IIS_DB.IIS_Operation dbIISop8 = new IIS_DB.IIS_Operation();
-                    strResult = dbIISop8.OBROVIK_GetSiteInfo(false);
+                    strResult = dbIISop8.OBROVIK_GetStopSiteInfo();
                     if (strResult.Length == 0)
                     {
                         strResult = "获取已停止站点信息失败";
@@ -310,7 +310,7 @@ namespace IIS_DB
 
 
 
-            string strResultFile = AppDomain.CurrentDomain.BaseDirectory + "\\results.ini";
+            string strResultFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "results.ini");
             string strResult2 = IIS_DB.ObrovikFile.SetFileData(strResultFile, strResult,false);
         }
     }
