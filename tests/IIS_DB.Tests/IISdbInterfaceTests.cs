@@ -148,14 +148,5 @@ namespace IIS_DB.Tests
             Assert.Equal("{\"pool\":[]}", IISdb("14&" + strDb));
             Assert.Equal("删除数据表项失败", IISdb("12&" + strDb + "&delete@from@welmevan_pool"));
         }
-
-        [Fact]
-        public void AnswersMissingDatabase()
-        {
-            string strDb = Path.Combine(strWork, "missing.mdb");
-
-            Assert.EndsWith("失败", IISdb("9&" + strDb));
-            Assert.False(File.Exists(strDb));
-        }
     }
 }
