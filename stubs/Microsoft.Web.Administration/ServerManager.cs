@@ -136,19 +136,18 @@ namespace Microsoft.Web.Administration
     public class ConfigurationAttribute
     {
         private readonly XElement element;
+        private readonly string strName;
 
         internal ConfigurationAttribute(XElement element, string strName)
         {
             this.element = element;
-            Name = strName;
+            this.strName = strName;
         }
-
-        public string Name { get; }
 
         public object Value
         {
-            get { return (string)element.Attribute(Name) ?? ""; }
-            set { element.SetAttributeValue(Name, ConfigurationElement.Format(value)); }
+            get { return (string)element.Attribute(strName) ?? ""; }
+            set { element.SetAttributeValue(strName, ConfigurationElement.Format(value)); }
         }
     }
 
