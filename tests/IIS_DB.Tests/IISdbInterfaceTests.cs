@@ -103,12 +103,15 @@ namespace IIS_DB.Tests
         public void ListsStoppedImportedSites()
         {
             Assert.Equal("创建站点成功", CreateSite("old_ObrovikImported"));
+            Assert.Equal("创建站点成功", CreateSite("run_ObrovikImported"));
             Assert.Equal("创建站点成功", CreateSite("other"));
             Assert.Equal("{\"site\":[]}", IISdb("8"));
             Assert.Equal("修站点状态成功", IISdb("3&old_ObrovikImported&Stop"));
             Assert.Equal("修站点状态成功", IISdb("3&other&Stop"));
 
-            Assert.Equal("{\"site\":[{\"name\":\"old_ObrovikImported\",\"spath\":\"D://web//old_ObrovikImported//\",\"bind\":[{\"dom\":\"old_ObrovikImported.com:80\"}]}]}", IISdb("8"));
+            string strSites = IISdb("8");
+            Assert.StartsWith("{\"site\":[{\"name\":\"old_ObrovikImported\",\"id\":\"6000\",\"serverautostart\":\"False\",\"ftpuser\":\"u_old_ObrovikImported\",", strSites);
+            Assert.EndsWith(",\"physicalPath\":\"D://web//old_ObrovikImported//\",\"bind\":[{\"ip\":\"*\",\"port\":\"80\",\"dom\":\"old_ObrovikImported.com\"}]}]}", strSites);
         }
 
         [Fact]

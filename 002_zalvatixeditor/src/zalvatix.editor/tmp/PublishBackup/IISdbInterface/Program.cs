@@ -115,7 +115,7 @@ namespace IIS_DB
                 //OBROVIK_GetSiteInfo
                 case "8":
                     IIS_DB.IIS_Operation dbIISop8 = new IIS_DB.IIS_Operation();
-                    strResult = dbIISop8.OBROVIK_GetStopSiteInfo();
+                    strResult = dbIISop8.OBROVIK_GetSiteInfo(false);
                     if (strResult.Length == 0)
                     {
                         strResult = "获取已停止站点信息失败";
