@@ -291,10 +291,8 @@ namespace IIS_DB
                 int iStartPort;
                 int iEndPort = 0;
                 //第一个
-                startport = strPort.Substring(0, iLoc);
-                endport = strPort.Substring(iLoc + 1, strPort.Length - iLoc - 1);
-                iStartPort = Convert.ToInt32(startport);
-                iEndPort = Convert.ToInt32(endport);
+                iStartPort = Convert.ToInt32(strPort.Substring(0, iLoc));
+                iEndPort = Convert.ToInt32(strPort.Substring(iLoc + 1, strPort.Length - iLoc - 1));
 
                 //判断一下，第二个必须大于第一个，必须小于65536
 
@@ -539,7 +537,7 @@ namespace IIS_DB
                 }
                 catch (Exception ex)
                 {
-                    ex.Message.ToString();
+                    return ex.Message.ToString();
                 }
 
                 #endregion

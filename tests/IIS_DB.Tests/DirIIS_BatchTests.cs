@@ -25,6 +25,12 @@ namespace IIS_DB.Tests
             Assert.Equal("DefaultAppPool|", DirIIS("1"));
             Assert.Equal("{\"site\":[{\"name\":\"jalranix·主机大师\",\"id\":\"1\",\"bind\":[{\"ip\":\"*\",\"port\":\"8888\",\"dom\":\"\"}]},"
                 + "{\"name\":\"FTP_OBROVIK\",\"id\":\"2\",\"bind\":[{\"ip\":\"*\",\"port\":\"21\",\"dom\":\"\"}]}]}", DirIIS("2"));
+
+            // A binding that is no IP endpoint, such as net.pipe, lists as an empty object.
+            XDocument config = XDocument.Load(ConfigPath);
+            config.Descendants("binding").First().AddBeforeSelf(new XElement("binding", new XAttribute("protocol", "net.pipe"), new XAttribute("bindingInformation", "*")));
+            config.Save(ConfigPath);
+            Assert.StartsWith("{\"site\":[{\"name\":\"jalranix·主机大师\",\"id\":\"1\",\"bind\":[{},{\"ip\":\"*\",\"port\":\"8888\",\"dom\":\"\"}]},", DirIIS("2"));
         }
 
         [Fact]
@@ -53,9 +59,13 @@ namespace IIS_DB.Tests
         {
             Assert.Equal("参数错误", DirIIS("3&site1&pool1&&&pw1&D:\\web\\site1&D:\\ftp\\site1&&&a.com&&"));
             Assert.Equal("不安全的路径", DirIIS("3&site1&pool1&&ftpu1&pw1&C:\\Windows\\web&D:\\ftp\\site1&&&a.com&&"));
+            Assert.Equal("不安全的路径", DirIIS("3&site1&pool1&&ftpu1&pw1&C:\\\\\\Windows\\web&D:\\ftp\\site1&&&a.com&&"));
             Assert.Equal("不安全的路径", DirIIS("3&site1&pool1&&ftpu1&pw1&/var/www&D:\\ftp\\site1&&&a.com&&"));
             Assert.Null(Site("site1"));
             Assert.Contains("失败", DirIIS("3&FTP_OBROVIK&pool1&&ftpu1&pw1&D:\\web\\site1&D:\\ftp\\site1&&&a.com&&"));
+            // A failure whose message holds "ok", here in the site's name, is no success.
+            Assert.Equal("1", DirIIS("3&bookshop&pool1&&ftpu1&pw1&D:\\web\\book&D:\\ftp\\book&&&a.com&&"));
+            Assert.Contains("失败", DirIIS("3&bookshop&pool1&&ftpu1&pw1&D:\\web\\book&D:\\ftp\\book&&&a.com&&"));
         }
 
         [Fact]
@@ -79,7 +89,7 @@ namespace IIS_DB.Tests
             Assert.Equal("1", DirIIS("10&FTP_OBROVIK"));
             Assert.Equal("修站点状态成功", IISdb("3&FTP_OBROVIK&Stop"));
             Assert.Equal("0", DirIIS("10&FTP_OBROVIK"));
-            Assert.Null(DirIIS("17&FTP_OBROVIK"));
+            Assert.Equal("", DirIIS("17&FTP_OBROVIK"));
             Assert.Equal("1", DirIIS("10&FTP_OBROVIK"));
             Assert.Equal("2", DirIIS("10&site1"));
             Assert.Equal("站点不存在_错误", DirIIS("17&site1"));

@@ -28,7 +28,7 @@ namespace IIS_DB.Tests
             string strSites = IISdb("2");
             Assert.Contains("{\"name\":\"site1\",\"id\":\"6000\",\"serverautostart\":\"True\",\"ftpuser\":\"ftpu1\",\"maxBandwidth\":\"2000\","
                 + "\"maxConnections\":\"100\",\"connectionTimeout\":\"00:02:00\",\"301\":\"http://x.com\",\"404\":\"D://web//site1//err.html\","
-                + "\"doc\":\"index.php\",\"ipsec\":\"1.2.3.4:255.255.255.0|5.6.7.8:\",\"ipbool\":\"true\",\"script\":\"asp,ASPClassic|php,FastCGI|\","
+                + "\"doc\":\"index.php\",\"ipsec\":\"1.2.3.4:255.255.255.0|5.6.7.8:\",\"ipbool\":\"true\",\"script\":\"php,FastCGI|\","
                 + "\"php\":\"" + strPhp + "\",\"ssl\":\"\",\"ssldom\":\"\",\"applicationPool\":\"pool1\",\"physicalPath\":\"D://web//site1//\","
                 + "\"bind\":[{\"ip\":\"*\",\"port\":\"80\",\"dom\":\"a.com\"},{\"ip\":\"*\",\"port\":\"81\",\"dom\":\"b.com\"}]}", strSites);
             Assert.DoesNotContain("FTP_OBROVIK", strSites);
@@ -39,7 +39,11 @@ namespace IIS_DB.Tests
         {
             Assert.Equal("参数错误", IISdb("5&site1&ftpu1&pw1&D:\\web\\site1&&&&&&&&&&&&&&&&&"));
             Assert.Equal("不安全的路径", IISdb("5&site1&ftpu1&pw1&C:\\Users\\web&&&&&&&&a.com&&&&&&&&&"));
+            Assert.Equal("不安全的路径", IISdb("5&site1&ftpu1&pw1&C:\\\\\\Users\\web&&&&&&&&a.com&&&&&&&&&"));
             Assert.StartsWith("err:<info>", IISdb("5&FTP_OBROVIK&ftpu1&pw1&D:\\web\\site1&&&&&&&&a.com&&&&&&&&&"));
+            // A failure whose message holds "ok", here in the site's name, is no success.
+            Assert.Equal("创建站点成功", CreateSite("bookshop"));
+            Assert.StartsWith("err:<info>", CreateSite("bookshop"));
         }
 
         [Fact]
@@ -118,7 +122,8 @@ namespace IIS_DB.Tests
         public void AnswersSiteId()
         {
             Assert.Equal("2", IISdb("15&FTP_OBROVIK"));
-            Assert.Null(IISdb("15&site1"));
+            // An empty answer empties results.ini, so that the last command's answer is not read again.
+            Assert.Equal("", IISdb("15&site1"));
         }
 
         [Fact]

@@ -349,7 +349,7 @@ namespace IIS_DB
                     for (Int32 i = 0; i < iCount; i++)
                     {
                         Microsoft.Web.Administration.Binding strDom = site.Bindings[i];
-                        if (strDom.EndPoint.Port == 443)
+                        if (strDom.EndPoint != null && strDom.EndPoint.Port == 443)
                         {
                             for (Int32 iLoop = 0; iLoop < strDom.CertificateHash.Length; iLoop++)
                             {
@@ -530,10 +530,10 @@ namespace IIS_DB
                                 Result += ",";
                             }
                             Result += "{";
+                            bFirstBind = true;
                             Microsoft.Web.Administration.Binding strDom = this.iisManager.Sites[strSiteName].Bindings[j];
                             if (strDom.EndPoint != null)
                             {
-                                bFirstBind = true;
                                 string[] arr = strDom.BindingInformation.Split(':');
                                 if (arr.Length == 3)
                                 {
@@ -1001,7 +1001,11 @@ namespace IIS_DB
                     return Result;
                 }
 
-                OBROVIK_SetSiteState(strSiteName, "Start");
+                Result = OBROVIK_SetSiteState(strSiteName, "Start");
+                if (Result.Length > 0)
+                {
+                    return Result;
+                }
                 Result = "1";
             }
             catch (Exception ex)
@@ -1061,7 +1065,7 @@ namespace IIS_DB
                 Result += ObrovikSiteCreate(strSiteName, strUser, strPass, strPath, strPoolName, "");
                 Result += OBROVIK_FtpEditVdir(strUser, strPass, strRootPath, "", "1", "FTP_OBROVIK");
                 Result += ObrovikSiteEdit(strSiteName, strUser, strPass, strPath, strRootPath, strScript, strPhpPath, strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
-                OBROVIK_SetSiteState(strSiteName, "Start");
+                Result += OBROVIK_SetSiteState(strSiteName, "Start");
                 if (Result.IndexOf("失败") == -1 && Result.IndexOf("错误") == -1 && Result.IndexOf("异常") == -1)
                 {
                     if (Result.IndexOf("<info>") == -1)
@@ -1210,13 +1214,12 @@ namespace IIS_DB
                 {
                     IIS_DB.IISCore objIIS = new IIS_DB.IISCore(this.iisManager);
                     IIS_DB.ApplicationPoolCore objPool = new ApplicationPoolCore(this.iisManager);
-                    bResult = objPool.POOL_Create(strPoolName, null, true);
+                    bResult = objPool.POOL_Create(strPoolName, NETVersion, enable32BitAppOnWin64);
                     if (bResult == "")
                     {
                         this.iisManager.CommitChanges();
 
                     }
-                    bResult = "";
 
 
                 }

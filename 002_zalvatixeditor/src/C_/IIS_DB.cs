@@ -295,7 +295,7 @@ namespace IIS_DB
                     for (int s = 0; s < iSSLCount; s++)
                     {
                         Microsoft.Web.Administration.Binding oBind = hSites.Bindings[s];
-                        if (oBind.EndPoint.Port == 443)
+                        if (oBind.EndPoint != null && oBind.EndPoint.Port == 443)
                         {
                             //证书
                             for (int h = 0; h < oBind.CertificateHash.Length; h++)
@@ -563,10 +563,10 @@ namespace IIS_DB
                                 strRet += ",";
                             }
                             strRet += "{";
+                            bbn = true;
                             Microsoft.Web.Administration.Binding oBind = iisManager.Sites[strSiteName].Bindings[s];
                             if (oBind.EndPoint != null)
                             {
-                                bbn = true;
                                 string[] sArray = oBind.BindingInformation.Split(':');
                                 if (sArray.Length == 3)
                                 {
@@ -833,8 +833,10 @@ namespace IIS_DB
                 }
                 strRet += "]}";
             }
-            catch (Exception)
-            {}
+            catch (Exception e)
+            {
+                strRet = e.Message.ToString() + "失败";
+            }
             return strRet;
         }
         //-----------------------------------------------------------------------------------------
@@ -983,7 +985,7 @@ namespace IIS_DB
                     strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, 
                     strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
 
-                OBROVIK_SetSiteState(strSiteName, "Start");
+                strRet += OBROVIK_SetSiteState(strSiteName, "Start");
 
                 if (strRet.IndexOf("失败") == -1 && strRet.IndexOf("错误") == -1 && strRet.IndexOf("异常") == -1)
                 {
@@ -1139,12 +1141,11 @@ namespace IIS_DB
                 {
                     IISCore iisFunc = new IISCore(iisManager);
                     ApplicationPoolCore  poolFunc = new ApplicationPoolCore(iisManager);
-                    strRet = poolFunc.POOL_Create(strPoolName, null, true);
+                    strRet = poolFunc.POOL_Create(strPoolName, NETVersion, enable32BitAppOnWin64);
                     if (strRet == "")
                     {
                         iisManager.CommitChanges();
                     }
-                    strRet = "";
                 }
                 return strRet;
             }

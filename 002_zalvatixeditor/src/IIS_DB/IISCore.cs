@@ -154,7 +154,7 @@ namespace IIS_DB
                     handlersAppCollection.AddAt(0, handerAppFile);
                 }
             }
-            if (bHaveASP == false && strScript.IndexOf("asp") != -1)
+            if (bHaveASP == false && strScript.IndexOf(",asp,") != -1)
             {
                 ConfigurationElement handerAppFile = handlersAppCollection.CreateElement("add");
                 handerAppFile["name"] = "ASPClassic";
@@ -407,7 +407,7 @@ namespace IIS_DB
                             {
                                 sbData.Append("|");
                             }
-                            string strSiteName = iisManager.Sites[i].Bindings.GetAttributeValue("binding").ToString();
+                            string strSiteName = iisManager.Sites[i].Name;
                             sbData.Append(strSiteName);
                         }
                     }
@@ -450,6 +450,7 @@ namespace IIS_DB
                 return "参数错误";
             }
             str404 = str404.Replace(" ", "");
+            string strLanguagePath = "";
             long lgValue = 0;
             string strResult = "";
             Site site = iisManager.Sites[strSiteName];
@@ -463,7 +464,8 @@ namespace IIS_DB
             if (str404.Length == 0)
             {
                 serverCacheSection["errorMode"] = "DetailedLocalOnly";
-                str404 = "%SystemDrive%\\inetpub\\custerr\\<LANGUAGE-TAG>\\404.htm";
+                strLanguagePath = "%SystemDrive%\\inetpub\\custerr";
+                str404 = "404.htm";
             }
             else
             {
@@ -485,6 +487,10 @@ namespace IIS_DB
             cacheElement["subStatusCode"] = "-1";
             cacheElement["responseMode"] = "File";
             cacheElement["path"] = str404;
+            if (strLanguagePath.Length != 0)
+            {
+                cacheElement["prefixLanguageFilePath"] = strLanguagePath;
+            }
             serverCacheCollection.Add(cacheElement);
             return strResult;
         }
@@ -804,19 +810,19 @@ namespace IIS_DB
                 return strResult;
             }
 
-            SITE_SetFtpPassword(strSiteName, strUser, strPass);//更新FTP匿名账号
-            SITE_SetHandler(strSiteName, strScript, strPhpPath);//脚本类型
-            SITE_SetHttpDomain(strSiteName, strDomains);//域名绑定 
-            SITE_SetDefaultDoc(strSiteName, strDefaultDoc);//默认文档
+            strResult += SITE_SetFtpPassword(strSiteName, strUser, strPass);//更新FTP匿名账号
+            strResult += SITE_SetHandler(strSiteName, strScript, strPhpPath);//脚本类型
+            strResult += SITE_SetHttpDomain(strSiteName, strDomains);//域名绑定 
+            strResult += SITE_SetDefaultDoc(strSiteName, strDefaultDoc);//默认文档
             if (strErr404.Length != 0)
             {
                 strErr404 = strPath + "\\" + strErr404;
                 strErr404 = strErr404.Replace("\\\\", "\\");
             }
-            SITE_Set404(strSiteName, strErr404);//设置网站404错误文件定向
-            SITE_Set301(strSiteName, strRedir301);//URL重定向
-            SITE_SetSiteLimit(strSiteName, strIisLinkNum, strBandWidth);//网站连接数限制
-            strResult = SITE_SetIpSecurity(strSiteName, strIpContent, strIpAllowAll);//IP黑白名单限制
+            strResult += SITE_Set404(strSiteName, strErr404);//设置网站404错误文件定向
+            strResult += SITE_Set301(strSiteName, strRedir301);//URL重定向
+            strResult += SITE_SetSiteLimit(strSiteName, strIisLinkNum, strBandWidth);//网站连接数限制
+            strResult += SITE_SetIpSecurity(strSiteName, strIpContent, strIpAllowAll);//IP黑白名单限制
             return strResult;
         }
         #endregion

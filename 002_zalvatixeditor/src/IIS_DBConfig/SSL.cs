@@ -56,7 +56,7 @@ namespace IIS_DB
                 for (iCount = 0; iCount < iisManager.Sites[siteName].Bindings.Count; iCount++)
                 {
                     Binding bind = iisManager.Sites[siteName].Bindings[iCount];
-                    if (bind.EndPoint.Port == 443)
+                    if (bind.EndPoint != null && bind.EndPoint.Port == 443)
                     {
                         iisManager.Sites[siteName].Bindings.Remove(bind);
                         iCount = iCount - 1;
@@ -146,7 +146,7 @@ namespace IIS_DB
             bool bExist = false;
             foreach (Binding bind in iisManager.Sites[siteName].Bindings)
             {
-                if (bind.EndPoint.Port == 443)
+                if (bind.EndPoint != null && bind.EndPoint.Port == 443)
                 {
                    return bExist= true;
                 }
@@ -169,7 +169,7 @@ namespace IIS_DB
                 bRemoved = false;
                 foreach (Binding bind in iisManager.Sites[siteName].Bindings)
                 {
-                    if (bind.EndPoint.Port == 443)
+                    if (bind.EndPoint != null && bind.EndPoint.Port == 443)
                     {
                         iisManager.Sites[siteName].Bindings.Remove(bind);
                         bDel = true;

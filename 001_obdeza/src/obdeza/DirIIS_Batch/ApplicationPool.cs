@@ -27,6 +27,10 @@ namespace IIS_DB
                 ApplicationPool pool = iisManager.ApplicationPools.Add(name);
                 pool.ManagedPipelineMode = ManagedPipelineMode.Classic;
                 pool.Enable32BitAppOnWin64 = enable32BitAppOnWin64;
+                if (NETVersion != null)
+                {
+                    pool.ManagedRuntimeVersion = NETVersion;
+                }
                 return "";
             }
             return "已经存在";

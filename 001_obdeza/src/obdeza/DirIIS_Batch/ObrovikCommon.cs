@@ -249,11 +249,11 @@ namespace IIS_DB
             bool iv;
             String[] IPs = ip.Split('.');
 
-            if (IPs.Length == 4 || IPs.Length == 6)
+            if (IPs.Length == 4)
             {
                 try
                 {
-                    if ((int.Parse(IPs[0]) < 256) && (int.Parse(IPs[1]) < 256) & (int.Parse(IPs[2]) < 256) & (int.Parse(IPs[3]) < 256))
+                    if ((uint.Parse(IPs[0]) < 256) && (uint.Parse(IPs[1]) < 256) & (uint.Parse(IPs[2]) < 256) & (uint.Parse(IPs[3]) < 256))
                     {
                         iv = true;
                     }
@@ -287,7 +287,10 @@ namespace IIS_DB
             }
 
             strPath = strPath.Replace("/", "\\");
-            strPath = strPath.Replace("\\\\", "\\");
+            while (strPath.IndexOf("\\\\") != -1)
+            {
+                strPath = strPath.Replace("\\\\", "\\");
+            }
             if (
                 strPath.IndexOf("c:\\windows") != -1 ||
                 strPath.IndexOf("c:\\program files") != -1 ||

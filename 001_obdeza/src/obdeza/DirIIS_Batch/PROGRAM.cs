@@ -62,7 +62,7 @@ namespace IIS_DB
                     strResult = iisObj.OBROVIK_CreateSite(arry[1], arry[2], arry[3], arry[4], arry[5], arry[6],
                         arry[7], arry[8], arry[9], arry[10], arry[11], arry[12]);
 
-                    if (strResult.IndexOf("ok") != -1)
+                    if (strResult.IndexOf("ok:") == 0)
                     {
                         strResult = "创建站点成功";
                     }

@@ -55,7 +55,7 @@ namespace IIS_DB
                 for (int i = 0; i < iisManager.Sites[siteName].Bindings.Count; i++)
                 {
                     Binding bi = iisManager.Sites[siteName].Bindings[i];
-                    if (bi.EndPoint.Port == 443)
+                    if (bi.EndPoint != null && bi.EndPoint.Port == 443)
                     {
                         iisManager.Sites[siteName].Bindings.Remove(bi);
                         i--;
@@ -168,7 +168,7 @@ namespace IIS_DB
                 bCon = false;
                 foreach (Binding bi in iisManager.Sites[siteName].Bindings)
                 {
-                    if (bi.EndPoint.Port == 443)
+                    if (bi.EndPoint != null && bi.EndPoint.Port == 443)
                     {
                         iisManager.Sites[siteName].Bindings.Remove(bi);
                         bS = true;
@@ -187,7 +187,7 @@ namespace IIS_DB
             bool bS = false;
             foreach (Binding bi in iisManager.Sites[siteName].Bindings)
             {
-                if (bi.EndPoint.Port == 443)
+                if (bi.EndPoint != null && bi.EndPoint.Port == 443)
                 {
                    bS = true;
                    break;

@@ -29,6 +29,7 @@ namespace IIS_DB
                 strConnection += strDBFilePath;
                 oleDb = new OleDbConnection(strConnection);
                 oleDb.Open();
+                bRet = true;
             }
             catch (System.Exception)
             {

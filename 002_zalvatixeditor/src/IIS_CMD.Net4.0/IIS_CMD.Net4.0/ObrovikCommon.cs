@@ -271,11 +271,11 @@ namespace IIS_DB
             if (ip.Length == 0) return false;
 
             var ar_ip = ip.Split('.');
-            if (ar_ip.Length == 4 || ar_ip.Length == 6)
+            if (ar_ip.Length == 4)
             {
                 try
                 {
-                    if (int.Parse(ar_ip[0]) < 256 && int.Parse(ar_ip[1]) < 256 & int.Parse(ar_ip[2]) < 256 & int.Parse(ar_ip[3]) < 256)
+                    if (uint.Parse(ar_ip[0]) < 256 && uint.Parse(ar_ip[1]) < 256 & uint.Parse(ar_ip[2]) < 256 & uint.Parse(ar_ip[3]) < 256)
                         return true;
                     return false;
                 }
@@ -319,7 +319,10 @@ namespace IIS_DB
 
             /* 处理替换“/”为“\”的情况 */
             strPath = strPath.Replace("/", "\\");
-            strPath = strPath.Replace("\\\\", "\\");
+            while (strPath.IndexOf("\\\\") != -1)
+            {
+                strPath = strPath.Replace("\\\\", "\\");
+            }
 
             if (strPath.IndexOf("c:\\windows") != -1 ||
     strPath.IndexOf("c:\\program files") != -1 ||

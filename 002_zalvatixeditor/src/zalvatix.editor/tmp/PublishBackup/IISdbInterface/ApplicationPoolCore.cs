@@ -35,6 +35,10 @@ namespace IIS_DB
                 myPool = iisManager.ApplicationPools.Add(name);
                 myPool.ManagedPipelineMode = ManagedPipelineMode.Classic;
                 myPool.Enable32BitAppOnWin64= enable32BitAppOnWin64;
+                if (NETVersion != null)
+                {
+                    myPool.ManagedRuntimeVersion = NETVersion;
+                }
                 return "";
             }
             else

@@ -48,7 +48,7 @@ namespace IIS_DB
         public static string SetFileData(string strPath, string strData,bool bAppend=true)
         {
             string strResult = "";
-            if(strData.Length==0)
+            if(strData.Length==0 && bAppend)
             {
                 return "";
             }
@@ -248,19 +248,12 @@ namespace IIS_DB
             }
             try
             {
-                if (IsFileExists(strTo))
+                if (IsFileExists(strTo) && !bCover)
                 {
-                    if (bCover)
-                    {
-                        System.IO.File.Delete(strTo);
-                    }
-                    else
-                    {
-                        return false;
-                    }
+                    return false;
                 }
                 System.IO.FileInfo fi = new System.IO.FileInfo(strFrom);
-                fi.MoveTo(strTo);
+                fi.MoveTo(strTo, bCover);
                 return true;
             }
             catch

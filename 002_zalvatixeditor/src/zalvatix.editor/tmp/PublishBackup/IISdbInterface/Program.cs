@@ -78,7 +78,7 @@ namespace IIS_DB
                     }
                     IIS_DB.IIS_Operation dbIISop5 = new IIS_DB.IIS_Operation();
                     strResult = dbIISop5.OBROVIK_SiteCreate(sArray[1], sArray[2], sArray[3], sArray[4], sArray[5], sArray[6], sArray[7], sArray[8], sArray[9], sArray[10], sArray[11], sArray[12], sArray[13], sArray[14], sArray[15], sArray[16], sArray[17], "", sArray[19], sArray[20], sArray[21]);
-                    if (strResult.IndexOf("ok") > -1)
+                    if (strResult.IndexOf("ok:") == 0)
                     {
                         strResult = "创建站点成功";
                     }
@@ -228,7 +228,7 @@ namespace IIS_DB
                     }
                     IIS_DB.IIS_Operation dbIISop16 = new IIS_DB.IIS_Operation();
                     strResult = dbIISop16.OBROVIK_ChildSiteCreate(sArray[1], sArray[2], sArray[3], sArray[4], sArray[5], sArray[6], sArray[7], sArray[8], sArray[9], sArray[10], sArray[11], sArray[12], sArray[13], sArray[14], sArray[15], sArray[16], sArray[17], "", sArray[19], sArray[20], sArray[21]);
-                    if (strResult.IndexOf("ok") > -1)
+                    if (strResult.IndexOf("ok:") == 0)
                     {
                         strResult = "创建子站成功";
                     }
