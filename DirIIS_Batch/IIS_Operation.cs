@@ -202,11 +202,11 @@ namespace IIS_DB
 
                         Microsoft.Web.Administration.ConfigurationElement iisError = iISEColl[i];
                         string strGroupId = (iisError["groupId"]).ToString();
-                        string strIslow = (iisError["allowed"]).ToString();
+                        string strAllowed = (iisError["allowed"]).ToString();
                         string strPath = (iisError["path"]).ToString();
                         if (strGroupId == "ASP")
                         {
-                            strReturn = strReturn + strGroupId + "|" + strIslow + "*";
+                            strReturn = strReturn + strGroupId + "|" + strAllowed + "*";
 
                         }
                         else if (strGroupId.IndexOf("ASP.NET v2.0") != -1)
@@ -214,11 +214,11 @@ namespace IIS_DB
 
                             if (strPath.IndexOf("Framework64") != -1)
                             {
-                                strReturn = strReturn + "ASP.NET2.0_64|" + strIslow + "*";
+                                strReturn = strReturn + "ASP.NET2.0_64|" + strAllowed + "*";
                             }
                             else
                             {
-                                strReturn = strReturn + "ASP.NET2.0_32|" + strIslow + "*";
+                                strReturn = strReturn + "ASP.NET2.0_32|" + strAllowed + "*";
                             }
                         }
                         else if (strGroupId.IndexOf("ASP.NET v4.0") != -1)
@@ -226,11 +226,11 @@ namespace IIS_DB
 
                             if (strPath.IndexOf("Framework64") != -1)
                             {
-                                strReturn = strReturn + "ASP.NET4.0_64|" + strIslow + "*";
+                                strReturn = strReturn + "ASP.NET4.0_64|" + strAllowed + "*";
                             }
                             else
                             {
-                                strReturn = strReturn + "ASP.NET4.0_32|" + strIslow + "*";
+                                strReturn = strReturn + "ASP.NET4.0_32|" + strAllowed + "*";
                             }
                         }
                     }
@@ -334,7 +334,7 @@ namespace IIS_DB
             return strReturn;
         }
 
-        private String OBROVIK_GetSLLInfo(String strSiteName, out String strSSLDom)
+        private String OBROVIK_GetSSLInfo(String strSiteName, out String strSSLDom)
         {
             String Result = "";
             strSSLDom = "";
@@ -875,7 +875,7 @@ namespace IIS_DB
             return strResult;
         }
 
-        public String OBROVIK_CreatePool(String strName, String strAspVer, String strMode, String strBite)
+        public String OBROVIK_CreatePool(String strName, String strAspVer, String strMode, String strPool32Bit)
         {
             String bResult = "";
 
@@ -890,7 +890,7 @@ namespace IIS_DB
                     bResult = ObrovikPoolCreate(strName);
                     if (bResult.Length == 0)
                     {
-                        bResult = ObrovikSetPoolInfo(strName, strBite, strMode, strAspVer);
+                        bResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
                         if (bResult.Length == 0)
                         {
                             bResult = "1";
@@ -907,7 +907,7 @@ namespace IIS_DB
             return bResult;
         }
 
-        public String OBROVIK_SetPoolPar(String strName, String strAspVer, String strMode, String strBite)
+        public String OBROVIK_SetPoolPar(String strName, String strAspVer, String strMode, String strPool32Bit)
         {
             String bResult = "";
             try
@@ -919,7 +919,7 @@ namespace IIS_DB
                 else
                 {
 
-                    bResult = ObrovikSetPoolInfo(strName, strBite, strMode, strAspVer);
+                    bResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
                     if (bResult.Length == 0)
                     {
                         bResult = "1";

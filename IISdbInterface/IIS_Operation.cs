@@ -281,7 +281,7 @@ namespace IIS_DB
 
         #region 获取证书信息
         //-----------------------------------------------------------------------------------------
-        private string OBROVIK_GetSLLInfo(string strSiteName, out string strSSLDom)
+        private string OBROVIK_GetSSLInfo(string strSiteName, out string strSSLDom)
         {
             string strReSSL = "";
             strSSLDom = "";
@@ -431,10 +431,10 @@ namespace IIS_DB
         //-----------------------------------------------------------------------------------------
         // 获取站点集合
         // strRet = 是站点集合（json数组）
-        // bStrat = true 表示获取为开启的站点
-        // bStrat = false 表示获取为停止的站点
+        // bStart = true 表示获取为开启的站点
+        // bStart = false 表示获取为停止的站点
         //-----------------------------------------------------------------------------------------
-        public string OBROVIK_GetSiteInfo(bool bStrat)
+        public string OBROVIK_GetSiteInfo(bool bStart)
         {
             string strRet = "";
             try
@@ -455,7 +455,7 @@ namespace IIS_DB
                         }
 
                         //取正在运行中的站点
-                        if (bStrat)
+                        if (bStart)
                         {
                             if (oSite.State != Microsoft.Web.Administration.ObjectState.Starting &&
                                 oSite.State != Microsoft.Web.Administration.ObjectState.Started)
@@ -524,7 +524,7 @@ namespace IIS_DB
                         //SSL证书
                         string strssl = "";
                         string strSSLDom = "";
-                        strssl = OBROVIK_GetSLLInfo(strSiteName, out strSSLDom);
+                        strssl = OBROVIK_GetSSLInfo(strSiteName, out strSSLDom);
                         strRet += "\"ssl\":\"" + strssl + "\",";
                         strRet += "\"ssldom\":\"" + strSSLDom + "\",";
 

@@ -284,7 +284,7 @@ namespace IIS_DB
             }
         }
 
-        static public long GetFileLengh(string strFilePath)
+        static public long GetFileLength(string strFilePath)
         {
             if (!IsFileExists(strFilePath))
             {
