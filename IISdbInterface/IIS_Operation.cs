@@ -75,16 +75,16 @@ namespace IIS_DB
                     Microsoft.Web.Administration.ConfigurationSection hSec = config.GetSection(
                         "system.webServer/httpErrors", strSiteName);
 
-                    Microsoft.Web.Administration.ConfigurationElementCollection mimeCol = hSec.GetCollection();
+                    Microsoft.Web.Administration.ConfigurationElementCollection errorCol = hSec.GetCollection();
 
-                    int iCount = mimeCol.Count;
+                    int iCount = errorCol.Count;
                     for (int i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.ConfigurationElement oNewEle = mimeCol[i];
+                        Microsoft.Web.Administration.ConfigurationElement oError = errorCol[i];
 
-                        if (oNewEle.Attributes["statusCode"].Value.ToString() == "404")
+                        if (oError.Attributes["statusCode"].Value.ToString() == "404")
                         {
-                            strRet += oNewEle.GetAttributeValue("path");
+                            strRet += oError.GetAttributeValue("path");
                         }
                     }
                 }
@@ -96,8 +96,7 @@ namespace IIS_DB
 
             if (strRet.Length > 0)
             {
-                string utf8char_8 = "\\";
-                string[] sArray = strRet.Split(utf8char_8[0]);
+                string[] sArray = strRet.Split('\\');
                 strRet = "";
                 for (int i = 0; i < sArray.Length; i++)
                 {
@@ -128,20 +127,20 @@ namespace IIS_DB
                     Microsoft.Web.Administration.ConfigurationSection hSec = config.GetSection(
                         "system.webServer/security/ipSecurity", strSiteName);
 
-                    Microsoft.Web.Administration.ConfigurationElementCollection mimeCol = hSec.GetCollection();
+                    Microsoft.Web.Administration.ConfigurationElementCollection ipCol = hSec.GetCollection();
 
-                    int iCount = mimeCol.Count;
+                    int iCount = ipCol.Count;
                     for (int i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.ConfigurationElement oNewEle = mimeCol[i];
-                        string strIP = oNewEle.GetAttributeValue("ipAddress").ToString();
-                        string strMask = oNewEle.GetAttributeValue("subnetMask").ToString();
+                        Microsoft.Web.Administration.ConfigurationElement oElem = ipCol[i];
+                        string strIP = oElem.GetAttributeValue("ipAddress").ToString();
+                        string strMask = oElem.GetAttributeValue("subnetMask").ToString();
                         strRet += strIP + ":" + strMask;
                         if (iCount - i != 1)
                         {
                             strRet += "|";
                         }
-                        strRetBool = oNewEle.GetAttributeValue("allowed").ToString();
+                        strRetBool = oElem.GetAttributeValue("allowed").ToString();
                     }
                 }
             }
@@ -167,14 +166,14 @@ namespace IIS_DB
                     Microsoft.Web.Administration.ConfigurationSection setupSec = config.GetSection(
                         "system.webServer/defaultDocument", strSiteName);
 
-                    Microsoft.Web.Administration.ConfigurationElementCollection mimeCol = setupSec.GetCollection("files");
+                    Microsoft.Web.Administration.ConfigurationElementCollection docCol = setupSec.GetCollection("files");
 
-                    int obrovikCount = mimeCol.Count;
-                    for (int i = 0; i < obrovikCount; i++)
+                    int iCount = docCol.Count;
+                    for (int i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.ConfigurationElement oNewDoc = mimeCol[i];
-                        strRet += oNewDoc.GetAttributeValue("value").ToString();
-                        if (obrovikCount - i != 1)
+                        Microsoft.Web.Administration.ConfigurationElement oDoc = docCol[i];
+                        strRet += oDoc.GetAttributeValue("value").ToString();
+                        if (iCount - i != 1)
                         {
                             strRet += "|";
                         }
@@ -201,24 +200,24 @@ namespace IIS_DB
                 {
                     Microsoft.Web.Administration.Configuration config = iisManager.GetApplicationHostConfiguration();
                     Microsoft.Web.Administration.ConfigurationSection setupSec = config.GetSection("system.webServer/handlers", strSiteName);
-                    Microsoft.Web.Administration.ConfigurationElementCollection mimeCol = setupSec.GetCollection();
+                    Microsoft.Web.Administration.ConfigurationElementCollection handlerCol = setupSec.GetCollection();
 
-                    foreach (Microsoft.Web.Administration.ConfigurationElement oNewMemElem in mimeCol)
+                    foreach (Microsoft.Web.Administration.ConfigurationElement oHandler in handlerCol)
                     {
-                        strPath = (string)oNewMemElem.GetAttributeValue("path");
+                        strPath = (string)oHandler.GetAttributeValue("path");
                         if (strPath == "*.php")
                         {
-                            strProcess = (string)oNewMemElem.GetAttributeValue("name");
+                            strProcess = (string)oHandler.GetAttributeValue("name");
                             strScript += "php," + strProcess + "|";
                         }
                         else if (strPath == "*.asp")
                         {
-                            strProcess = (string)oNewMemElem.GetAttributeValue("name");
+                            strProcess = (string)oHandler.GetAttributeValue("name");
                             strScript += "asp," + strProcess + "|";
                         }
                         else if (strPath == "*.aspx")
                         {
-                            strProcess = (string)oNewMemElem.GetAttributeValue("name");
+                            strProcess = (string)oHandler.GetAttributeValue("name");
                             strScript += "aspx," + strProcess + "|";
                         }
                     }
@@ -242,14 +241,14 @@ namespace IIS_DB
                 {
                     Microsoft.Web.Administration.Configuration config = iisManager.GetApplicationHostConfiguration();
                     Microsoft.Web.Administration.ConfigurationSection setupSec = config.GetSection("system.webServer/handlers", strSiteName);
-                    Microsoft.Web.Administration.ConfigurationElementCollection mimeCol = setupSec.GetCollection();
+                    Microsoft.Web.Administration.ConfigurationElementCollection handlerCol = setupSec.GetCollection();
 
-                    foreach (Microsoft.Web.Administration.ConfigurationElement oNewMemElem in mimeCol)
+                    foreach (Microsoft.Web.Administration.ConfigurationElement oHandler in handlerCol)
                     {
-                        string strPath = oNewMemElem.GetAttributeValue("path").ToString();
+                        string strPath = oHandler.GetAttributeValue("path").ToString();
                         if (strPath.IndexOf("php") != -1)
                         {
-                            strPhp = oNewMemElem.GetAttributeValue("scriptProcessor").ToString();
+                            strPhp = oHandler.GetAttributeValue("scriptProcessor").ToString();
                         }
                     }
                 }
@@ -260,14 +259,13 @@ namespace IIS_DB
 
             if (strPhp.Length > 0)
             {
-                string utf8char_8 = "\\";
-                string[] sArray = strPhp.Split(utf8char_8[0]);
-                int hnnCount = sArray.Length;
+                string[] sArray = strPhp.Split('\\');
+                int iCount = sArray.Length;
                 strPhp = "";
-                for (int i = 0; i < hnnCount; i++)
+                for (int i = 0; i < iCount; i++)
                 {
                     strPhp += sArray[i];
-                    if (hnnCount - i != 1)
+                    if (iCount - i != 1)
                     {
                         strPhp += "//";
                     }
@@ -289,12 +287,12 @@ namespace IIS_DB
             {
                 if (iisManager != null)
                 {
-                    Microsoft.Web.Administration.Site hSites = iisManager.Sites[strSiteName];
+                    Microsoft.Web.Administration.Site oSite = iisManager.Sites[strSiteName];
 
-                    int iSSLCount = hSites.Bindings.Count;
+                    int iSSLCount = oSite.Bindings.Count;
                     for (int s = 0; s < iSSLCount; s++)
                     {
-                        Microsoft.Web.Administration.Binding oBind = hSites.Bindings[s];
+                        Microsoft.Web.Administration.Binding oBind = oSite.Bindings[s];
                         if (oBind.EndPoint != null && oBind.EndPoint.Port == 443)
                         {
                             //证书
@@ -309,8 +307,7 @@ namespace IIS_DB
                                 strReSSL += strChar;
                             }
                             //域名
-                            string utf8char_8 = ":";
-                            string[] sArray = oBind.BindingInformation.Split(utf8char_8[0]);
+                            string[] sArray = oBind.BindingInformation.Split(':');
 
                             if (sArray.Length == 3)
                             {
@@ -371,12 +368,12 @@ namespace IIS_DB
             {
                 if (iisManager != null)
                 {
-                    Microsoft.Web.Administration.Site ohws = iisManager.Sites[strSiteName];
+                    Microsoft.Web.Administration.Site oSite = iisManager.Sites[strSiteName];
 
-                    if (ohws != null)
+                    if (oSite != null)
                     {
-                        if (ohws.State == Microsoft.Web.Administration.ObjectState.Starting ||
-                            ohws.State == Microsoft.Web.Administration.ObjectState.Started)
+                        if (oSite.State == Microsoft.Web.Administration.ObjectState.Starting ||
+                            oSite.State == Microsoft.Web.Administration.ObjectState.Started)
                         {
                             strRetState = "1"; // obrovik_网站运行
                         }
@@ -404,8 +401,8 @@ namespace IIS_DB
                 if (iisManager != null)
                 {
                     strRet += "{\"pool\":[";
-                    int obrovikCount = iisManager.ApplicationPools.Count;
-                    for (int i = 0; i < obrovikCount; i++)
+                    int iCount = iisManager.ApplicationPools.Count;
+                    for (int i = 0; i < iCount; i++)
                     {
                         Microsoft.Web.Administration.ApplicationPool oPool = iisManager.ApplicationPools[i];
                         strRet += "{";
@@ -414,7 +411,7 @@ namespace IIS_DB
                         strRet += "\"mode\":\"" + oPool.ManagedPipelineMode + "\",";
                         strRet += "\"bit\":\"" + oPool.Enable32BitAppOnWin64 + "\"";
                         strRet += "}";
-                        if (obrovikCount - i != 1)
+                        if (iCount - i != 1)
                         {
                             strRet += ",";
                         }
@@ -537,8 +534,7 @@ namespace IIS_DB
                             if (oApp.VirtualDirectories.Count > 0)
                             {
                                 Microsoft.Web.Administration.VirtualDirectory hVd = oApp.VirtualDirectories[0];
-                                string utf8char_8 = "\\";
-                                string[] sArray = hVd.PhysicalPath.Split(utf8char_8[0]);
+                                string[] sArray = hVd.PhysicalPath.Split('\\');
                                 string strPath = "";
                                 for (int v = 0; v < sArray.Length; v++)
                                 {
@@ -554,9 +550,9 @@ namespace IIS_DB
 
                         //获取站点绑定信息  
                         strRet += "\"bind\":[";
-                        int obrovikCount = iisManager.Sites[strSiteName].Bindings.Count;
+                        int iBindCount = iisManager.Sites[strSiteName].Bindings.Count;
                         bool bbn = false;
-                        for (int s = 0; s < obrovikCount; s++)
+                        for (int s = 0; s < iBindCount; s++)
                         {
                             if (bbn)
                             {
@@ -666,8 +662,8 @@ namespace IIS_DB
             {
                 if (iisManager != null)
                 {
-                    Microsoft.Web.Administration.Site hSites = iisManager.Sites[strSiteName];
-                    if (hSites != null)
+                    Microsoft.Web.Administration.Site oSite = iisManager.Sites[strSiteName];
+                    if (oSite != null)
                     {
                         strRet = "1";
                     }
@@ -783,15 +779,14 @@ namespace IIS_DB
                         //站点名称
                         strRet += "\"name\":\"" + strSiteName.ToString() + "\",";
                         //获取物理路径
-                        int obrovikCount = iisManager.Sites[strSiteName].Applications.Count;
-                        if (obrovikCount != 0)
+                        int iAppCount = iisManager.Sites[strSiteName].Applications.Count;
+                        if (iAppCount != 0)
                         {
                             Microsoft.Web.Administration.Application oApp = iisManager.Sites[strSiteName].Applications[0];
                             if (oApp.VirtualDirectories.Count != 0)
                             {
                                 Microsoft.Web.Administration.VirtualDirectory hVd = oApp.VirtualDirectories[0];
-                                string utf8char_8 = "\\";
-                                string[] sArray = hVd.PhysicalPath.Split(utf8char_8[0]);
+                                string[] sArray = hVd.PhysicalPath.Split('\\');
                                 string strPath = "";
                                 for (int v = 0; v < sArray.Length; v++)
                                 {
@@ -806,8 +801,8 @@ namespace IIS_DB
                         }
                         //获取站点绑定信息  
                         strRet += "\"bind\":[";
-                        int obrovikCount2 = iisManager.Sites[strSiteName].Bindings.Count;
-                        for (int s = 0; s < obrovikCount2; s++)
+                        int iBindCount = iisManager.Sites[strSiteName].Bindings.Count;
+                        for (int s = 0; s < iBindCount; s++)
                         {
                             strRet += "{";
                             Microsoft.Web.Administration.Binding oBind = iisManager.Sites[strSiteName].Bindings[s];
@@ -821,7 +816,7 @@ namespace IIS_DB
                                 strRet += "\"dom\":\"\"";
                             }
                             strRet += "}";
-                            if (obrovikCount2 - s != 1)
+                            if (iBindCount - s != 1)
                             {
                                 strRet += ",";
                             }
@@ -856,10 +851,10 @@ namespace IIS_DB
             {
                 if (iisManager != null)
                 {
-                    Microsoft.Web.Administration.Site hSites = iisManager.Sites[strSiteName];
-                    if (hSites != null)
+                    Microsoft.Web.Administration.Site oSite = iisManager.Sites[strSiteName];
+                    if (oSite != null)
                     {
-                        strRet = hSites.Id.ToString();
+                        strRet = oSite.Id.ToString();
                     }
                 }
             }
@@ -1139,7 +1134,6 @@ namespace IIS_DB
             {
                 if (iisManager != null)
                 {
-                    IISCore iisFunc = new IISCore(iisManager);
                     ApplicationPoolCore  poolFunc = new ApplicationPoolCore(iisManager);
                     strRet = poolFunc.POOL_Create(strPoolName, NETVersion, enable32BitAppOnWin64);
                     if (strRet == "")
@@ -1218,7 +1212,6 @@ namespace IIS_DB
             {
                 using (ServerManager iisManager = new ServerManager())
                 {
-                    IISCore iisFunc = new IISCore(iisManager);
                     ApplicationPoolCore poolFunc = new ApplicationPoolCore(iisManager);
 
                     Microsoft.Web.Administration.Site oSite = iisManager.Sites[strSiteName];
