@@ -23,9 +23,9 @@ namespace IIS_DB
 
                 if (this.iisManager != null)
                 {
-                    foreach (Microsoft.Web.Administration.Binding TmpStrBind in this.iisManager.Sites[strName].Bindings)
+                    foreach (Microsoft.Web.Administration.Binding bind in this.iisManager.Sites[strName].Bindings)
                     {
-                        if ((TmpStrBind.Protocol).ToString() == "ftp" || (TmpStrBind.Protocol).ToString() == "Ftp" || (TmpStrBind.Protocol).ToString() == "FTP")
+                        if ((bind.Protocol).ToString() == "ftp" || (bind.Protocol).ToString() == "Ftp" || (bind.Protocol).ToString() == "FTP")
                         {
                             IsFtp = true;
                             break;
@@ -123,16 +123,16 @@ namespace IIS_DB
                     Int32 iCount = iISEColl.Count;
                     for (Int32 i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.ConfigurationElement iisError = iISEColl[i];
-                        String strIp = ((iisError["ipAddress"])).ToString();
-                        String strSubMask = ((iisError["subnetMask"])).ToString();
+                        Microsoft.Web.Administration.ConfigurationElement element = iISEColl[i];
+                        String strIp = ((element["ipAddress"])).ToString();
+                        String strSubMask = ((element["subnetMask"])).ToString();
                         strReturn += strIp = strIp + ":" + strSubMask;
 
                         if ((iCount - i) != 1)
                         {
                             strReturn += "|";
                         }
-                        strIpBool = ((iisError["allowed"])).ToString();
+                        strIpBool = ((element["allowed"])).ToString();
                     }
                 }
 
@@ -165,8 +165,8 @@ namespace IIS_DB
                     Int32 iCount = iISEColl.Count;
                     for (Int32 i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.ConfigurationElement iisError = iISEColl[i];
-                        strReturn += ((iisError["value"])).ToString();
+                        Microsoft.Web.Administration.ConfigurationElement element = iISEColl[i];
+                        strReturn += ((element["value"])).ToString();
                         if ((iCount - i) != 1)
                         {
                             strReturn += "|";
@@ -200,10 +200,10 @@ namespace IIS_DB
                     for (Int32 i = 0; i < iCount; i++)
                     {
 
-                        Microsoft.Web.Administration.ConfigurationElement iisError = iISEColl[i];
-                        string strGroupId = (iisError["groupId"]).ToString();
-                        string strAllowed = (iisError["allowed"]).ToString();
-                        string strPath = (iisError["path"]).ToString();
+                        Microsoft.Web.Administration.ConfigurationElement element = iISEColl[i];
+                        string strGroupId = (element["groupId"]).ToString();
+                        string strAllowed = (element["allowed"]).ToString();
+                        string strPath = (element["path"]).ToString();
                         if (strGroupId == "ASP")
                         {
                             strReturn = strReturn + strGroupId + "|" + strAllowed + "*";
@@ -348,12 +348,12 @@ namespace IIS_DB
                     Int32 iCount = site.Bindings.Count;
                     for (Int32 i = 0; i < iCount; i++)
                     {
-                        Microsoft.Web.Administration.Binding strDom = site.Bindings[i];
-                        if (strDom.EndPoint != null && strDom.EndPoint.Port == 443)
+                        Microsoft.Web.Administration.Binding bind = site.Bindings[i];
+                        if (bind.EndPoint != null && bind.EndPoint.Port == 443)
                         {
-                            for (Int32 iLoop = 0; iLoop < strDom.CertificateHash.Length; iLoop++)
+                            for (Int32 iLoop = 0; iLoop < bind.CertificateHash.Length; iLoop++)
                             {
-                                String strTemp = Convert.ToString(strDom.CertificateHash[iLoop], 16);
+                                String strTemp = Convert.ToString(bind.CertificateHash[iLoop], 16);
                                 strTemp = strTemp.ToUpper();
                                 if (strTemp.Length == 1)
                                 {
@@ -361,7 +361,7 @@ namespace IIS_DB
                                 }
                                 Result += strTemp;
                             }
-                            string[] arr = strDom.BindingInformation.Split(':');
+                            string[] arr = bind.BindingInformation.Split(':');
                             if (arr.Length != 3)
                             {
                                 break;
@@ -411,10 +411,10 @@ namespace IIS_DB
             {
                 if (this.iisManager != null)
                 {
-                    Microsoft.Web.Administration.Site strSite = this.iisManager.Sites[strSiteName];
-                    if (strSite != null)
+                    Microsoft.Web.Administration.Site site = this.iisManager.Sites[strSiteName];
+                    if (site != null)
                     {
-                        if ((strSite.State == Microsoft.Web.Administration.ObjectState.Started) || (strSite.State == Microsoft.Web.Administration.ObjectState.Starting))
+                        if ((site.State == Microsoft.Web.Administration.ObjectState.Started) || (site.State == Microsoft.Web.Administration.ObjectState.Starting))
                         {
                             strResult = "1";
                         }
@@ -531,10 +531,10 @@ namespace IIS_DB
                             }
                             Result += "{";
                             bFirstBind = true;
-                            Microsoft.Web.Administration.Binding strDom = this.iisManager.Sites[strSiteName].Bindings[j];
-                            if (strDom.EndPoint != null)
+                            Microsoft.Web.Administration.Binding bind = this.iisManager.Sites[strSiteName].Bindings[j];
+                            if (bind.EndPoint != null)
                             {
-                                string[] arr = strDom.BindingInformation.Split(':');
+                                string[] arr = bind.BindingInformation.Split(':');
                                 if (arr.Length == 3)
                                 {
                                     Result = Result + "\"ip\":\"" + arr[0] + "\",";
@@ -615,16 +615,16 @@ namespace IIS_DB
             {
                 return "参数错误";
             }
-            String bResult = "";
+            String strResult = "";
             try
             {
                 if (this.iisManager != null)
                 {
                     IISCore IIS = new IISCore(this.iisManager);
-                    bResult = IIS.SITE_SetSiteName(strOldSiteName, strNewSiteName);
+                    strResult = IIS.SITE_SetSiteName(strOldSiteName, strNewSiteName);
                     this.iisManager.CommitChanges();
                 }
-                return bResult;
+                return strResult;
 
             }
             catch (Exception e)
@@ -635,7 +635,7 @@ namespace IIS_DB
 
         public String OBROVIK_IsSite(String strSiteName)
         {
-            String bResult = "";
+            String strResult = "";
             try
             {
                 if (this.iisManager != null)
@@ -643,11 +643,11 @@ namespace IIS_DB
                     Microsoft.Web.Administration.Site site = this.iisManager.Sites[strSiteName];
                     if (site != null)
                     {
-                        bResult = "1";
+                        strResult = "1";
                     }
                     else
                     {
-                        bResult = "0";
+                        strResult = "0";
                     }
 
                 }
@@ -656,7 +656,7 @@ namespace IIS_DB
             {
                 return "获取站点信息异常：" + e.Message.ToString() + "失败";
             }
-            return bResult;
+            return strResult;
         }
 
 
@@ -671,16 +671,16 @@ namespace IIS_DB
             {
                 return "参数错误。";
             }
-            String bResult = "";
+            String strResult = "";
             try
             {
                 if (this.iisManager != null)
                 {
                     IIS_DB.SSLCore objSSL = new SSLCore(this.iisManager);
-                    bResult = objSSL.SiteAddSSL(siteName, strDomain, strCertHash);
+                    strResult = objSSL.SiteAddSSL(siteName, strDomain, strCertHash);
                     this.iisManager.CommitChanges();
                 }
-                return bResult;
+                return strResult;
             }
             catch (Exception e)
             {
@@ -877,23 +877,23 @@ namespace IIS_DB
 
         public String OBROVIK_CreatePool(String strName, String strAspVer, String strMode, String strPool32Bit)
         {
-            String bResult = "";
+            String strResult = "";
 
             try
             {
                 if (this.iisManager == null)
                 {
-                    bResult = "未知错误";
+                    strResult = "未知错误";
                 }
                 else
                 {
-                    bResult = ObrovikPoolCreate(strName);
-                    if (bResult.Length == 0)
+                    strResult = ObrovikPoolCreate(strName);
+                    if (strResult.Length == 0)
                     {
-                        bResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
-                        if (bResult.Length == 0)
+                        strResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
+                        if (strResult.Length == 0)
                         {
-                            bResult = "1";
+                            strResult = "1";
                         }
                     }
 
@@ -902,27 +902,27 @@ namespace IIS_DB
             }
             catch (Exception e)
             {
-                bResult = "创建程序池失败　" + e.Message.ToString();
+                strResult = "创建程序池失败　" + e.Message.ToString();
             }
-            return bResult;
+            return strResult;
         }
 
         public String OBROVIK_SetPoolPar(String strName, String strAspVer, String strMode, String strPool32Bit)
         {
-            String bResult = "";
+            String strResult = "";
             try
             {
                 if (this.iisManager == null)
                 {
-                    bResult = "未知错误";
+                    strResult = "未知错误";
                 }
                 else
                 {
 
-                    bResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
-                    if (bResult.Length == 0)
+                    strResult = ObrovikSetPoolInfo(strName, strPool32Bit, strMode, strAspVer);
+                    if (strResult.Length == 0)
                     {
-                        bResult = "1";
+                        strResult = "1";
                     }
 
                 }
@@ -930,9 +930,9 @@ namespace IIS_DB
             }
             catch (Exception e)
             {
-                bResult = "创建程序池失败　" + e.Message.ToString();
+                strResult = "创建程序池失败　" + e.Message.ToString();
             }
-            return bResult;
+            return strResult;
         }
 
         private String OBROVIK_FtpEditVdir(String strFtpUser, String strFtpPass, String strFtpPath, String strIpContent, String strIpAllowAll, String strFtpSite)
@@ -952,16 +952,16 @@ namespace IIS_DB
                 {
                     strFtpSite = "97080222";
                 }
-                FtpCore objFtp_Obj = new FtpCore();
+                FtpCore objFtp = new FtpCore();
 
-                return objFtp_Obj.FtpCreateVdirIIS6(strFtpUser, strFtpPass, strFtpPath, strIpContent, strIpAllowAll, strFtpSite);
+                return objFtp.FtpCreateVdirIIS6(strFtpUser, strFtpPass, strFtpPath, strIpContent, strIpAllowAll, strFtpSite);
             }
             else
             {
 
-                FtpCore objFtp_Obj = new FtpCore();
-                String strResult = objFtp_Obj.FtpCreateVdirIIS7(strFtpUser, strFtpPass, strFtpPath, strFtpSite);
-                objFtp_Obj.FtpSetIpSecurityIIS7(strFtpUser, strIpContent, strIpAllowAll, strFtpSite);
+                FtpCore objFtp = new FtpCore();
+                String strResult = objFtp.FtpCreateVdirIIS7(strFtpUser, strFtpPass, strFtpPath, strFtpSite);
+                objFtp.FtpSetIpSecurityIIS7(strFtpUser, strIpContent, strIpAllowAll, strFtpSite);
                 return strResult;
             }
         }
@@ -1017,7 +1017,7 @@ namespace IIS_DB
 
 
         /// <summary>
-        /// 创建/编辑指定的IIS站点(OK)
+        /// 创建/编辑指定的IIS站点
         /// </summary>
         /// <param name="strSiteName">网站名称</param>
         /// <param name="strUser">FTP账户</param>
@@ -1104,7 +1104,7 @@ namespace IIS_DB
         }
 
         /// <summary>
-        /// 创建/编辑指定的IIS子站点(OK)
+        /// 创建/编辑指定的IIS子站点
         /// </summary>
         /// <param name="strSiteName">网站名称</param>
         /// <param name="strUser">FTP账户</param>
@@ -1206,16 +1206,15 @@ namespace IIS_DB
             {
                 return "参数错误";
             }
-            String bResult = "";
+            String strResult = "";
 
             try
             {
                 if (this.iisManager != null)
                 {
-                    IIS_DB.IISCore objIIS = new IIS_DB.IISCore(this.iisManager);
                     IIS_DB.ApplicationPoolCore objPool = new ApplicationPoolCore(this.iisManager);
-                    bResult = objPool.POOL_Create(strPoolName, NETVersion, enable32BitAppOnWin64);
-                    if (bResult == "")
+                    strResult = objPool.POOL_Create(strPoolName, NETVersion, enable32BitAppOnWin64);
+                    if (strResult == "")
                     {
                         this.iisManager.CommitChanges();
 
@@ -1223,7 +1222,7 @@ namespace IIS_DB
 
 
                 }
-                return bResult;
+                return strResult;
             }
             catch (Exception e)
             {
@@ -1244,20 +1243,20 @@ namespace IIS_DB
         private String ObrovikSiteCreate(String strSiteName, String strUser, String strPass, String strPath, String strPoolName, String strIisid)
         {
 
-            String bResult = "";
+            String strResult = "";
             if (this.iisManager != null)
             {
                 try
                 {
                     IIS_DB.IISCore objIIS = new IIS_DB.IISCore(this.iisManager);
-                    bResult = objIIS.SITE_CreateSite(strSiteName, strUser, strPass, strPath, strPoolName, strIisid);
+                    strResult = objIIS.SITE_CreateSite(strSiteName, strUser, strPass, strPath, strPoolName, strIisid);
                     this.iisManager.CommitChanges();
                 }
                 catch (Exception e)
                 {
-                    if (bResult.Length != 0)
+                    if (strResult.Length != 0)
                     {
-                        return bResult;
+                        return strResult;
                     }
                     else
                     {
@@ -1265,7 +1264,7 @@ namespace IIS_DB
                     }
                 }
             }
-            return bResult;
+            return strResult;
         }
 
 
@@ -1277,17 +1276,17 @@ namespace IIS_DB
         private String ObrovikSiteEdit(String strSiteName, String strUser, String strPass, String strPath, String strRootPath, String strScript, String strPhpPath, String strAspxVer, String strPoolName, String strPoolClassicMode, String strPool32Bit, String strDomains, String strDefaultDoc, String strRedir301, String strErr404, String strIisLinkNum, String strBandWidth, String strSpace, String strIpContent, String strIpAllowAll, String strIsSubSite = "false")
         {
 
-            String bResult = "";
+            String strResult = "";
             try
             {
 
                 using (Microsoft.Web.Administration.ServerManager iisManager = new Microsoft.Web.Administration.ServerManager())
                 {
                     IIS_DB.IISCore objIIS = new IIS_DB.IISCore(iisManager);
-                    bResult = objIIS.SITE_EditSite(strSiteName, strUser, strPass, strPath, strRootPath, strScript, strPhpPath, strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
+                    strResult = objIIS.SITE_EditSite(strSiteName, strUser, strPass, strPath, strRootPath, strScript, strPhpPath, strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
                     iisManager.CommitChanges();
                 }
-                return bResult;
+                return strResult;
 
             }
             catch (Exception e)
@@ -1313,24 +1312,23 @@ namespace IIS_DB
             {
                 using (Microsoft.Web.Administration.ServerManager iisManager = new Microsoft.Web.Administration.ServerManager())
                 {
-                    IIS_DB.IISCore objIIS = new IIS_DB.IISCore(iisManager);
                     IIS_DB.ApplicationPoolCore objPool = new ApplicationPoolCore(iisManager);
-                    Microsoft.Web.Administration.Site strSite = iisManager.Sites[strSiteName];
-                    if (strSite != null)
+                    Microsoft.Web.Administration.Site site = iisManager.Sites[strSiteName];
+                    if (site != null)
                     {
-                        strSite.Applications["/"].ApplicationPoolName = strPoolName;
+                        site.Applications["/"].ApplicationPoolName = strPoolName;
                     }
-                    Boolean strBusePool32Bit = false;
+                    Boolean bUsePool32Bit = false;
                     if ((strPool32Bit == "1") || (strPool32Bit.ToLower() == "true"))
                     {
-                        strBusePool32Bit = true;
+                        bUsePool32Bit = true;
                     }
-                    Boolean strBuseClassicMode = false;
+                    Boolean bUseClassicMode = false;
                     if ((strPoolClassicMode.ToLower() == "true") || (strPoolClassicMode.ToLower() == "classic") || (strPoolClassicMode == "1"))
                     {
-                        strBuseClassicMode = true;
+                        bUseClassicMode = true;
                     }
-                    objPool.POOL_Set(strPoolName, strAspxVer, strBuseClassicMode, strBusePool32Bit);
+                    objPool.POOL_Set(strPoolName, strAspxVer, bUseClassicMode, bUsePool32Bit);
                     iisManager.CommitChanges();
                 }
 
@@ -1346,37 +1344,37 @@ namespace IIS_DB
         private String ObrovikSetPoolInfo(String strPoolName, String strPool32Bit, String strPoolClassicMode, String strAspxVer)
         {
 
-            String bResult = "";
+            String strResult = "";
             try
             {
                 if (this.iisManager == null)
                 {
-                    bResult = "未知错误";
+                    strResult = "未知错误";
 
                 }
                 IIS_DB.ApplicationPoolCore objPool = new ApplicationPoolCore(this.iisManager);
 
-                Boolean strBusePool32Bit = false;
+                Boolean bUsePool32Bit = false;
                 if ((strPool32Bit == "1") || (strPool32Bit.ToLower() == "true"))
                 {
-                    strBusePool32Bit = true;
+                    bUsePool32Bit = true;
                 }
 
-                Boolean strBuseClassicMode = false;
+                Boolean bUseClassicMode = false;
                 if ((strPoolClassicMode.ToLower() == "true") || (strPoolClassicMode.ToLower() == "classic") || (strPoolClassicMode == "1"))
                 {
-                    strBuseClassicMode = true;
+                    bUseClassicMode = true;
                 }
 
 
-                bResult = objPool.POOL_Set(strPoolName, strAspxVer, strBuseClassicMode, strBusePool32Bit);
+                strResult = objPool.POOL_Set(strPoolName, strAspxVer, bUseClassicMode, bUsePool32Bit);
                 this.iisManager.CommitChanges();
             }
             catch (Exception e)
             {
                 return "设置程序池异常：" + e.Message.ToString();
             }
-            return bResult;
+            return strResult;
         }
         #endregion
     }
