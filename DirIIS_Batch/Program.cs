@@ -227,8 +227,8 @@ namespace IIS_DB
                         strResult = "传参不正确_失败";
                         break;
                     }
-                    EncryptCore Encrypt13 = new EncryptCore();
-                    strResult = Encrypt13.AesEncrypt(arry[1], "");
+                    EncryptCore Encrypt19 = new EncryptCore();
+                    strResult = Encrypt19.AesEncrypt(arry[1], "");
                     break;
                 case "20":
                     if (arry.Length != 2)
@@ -265,8 +265,7 @@ namespace IIS_DB
 
 
             string strFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "results.ini");
-            string strReturn = ObrovikFile.SetFileData(strFilePath, strResult, false);
-            int iLen = strReturn.Length;
+            ObrovikFile.SetFileData(strFilePath, strResult, false);
         }
     }
 }

@@ -91,8 +91,7 @@ namespace IIS_DB
                         break;
                     }
                     IIS_DB.IIS_Operation dbIISop6 = new IIS_DB.IIS_Operation();
-                    string CertBase64 = sArray[2].ToString();
-                    strResult = dbIISop6.OBROVIK_SiteAddSSL(sArray[1], CertBase64, sArray[3]);
+                    strResult = dbIISop6.OBROVIK_SiteAddSSL(sArray[1], sArray[2], sArray[3]);
                     if (strResult.Length == 0)
                     {
                         strResult = "添加SSL证书成功";
@@ -219,7 +218,7 @@ namespace IIS_DB
                     IIS_DB.IIS_Operation dbOpt15 = new IIS_DB.IIS_Operation();
                     strResult = dbOpt15.OBROVIK_GetSiteIDByName(sArray[1]);
                     break;
-                //OBROVIK_CreateSonSite
+                //OBROVIK_ChildSiteCreate
                 case "16":
                     if (sArray.Length != 22)
                     {
@@ -311,7 +310,7 @@ namespace IIS_DB
 
 
             string strResultFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "results.ini");
-            string strResult2 = IIS_DB.ObrovikFile.SetFileData(strResultFile, strResult,false);
+            IIS_DB.ObrovikFile.SetFileData(strResultFile, strResult,false);
         }
     }
 }
