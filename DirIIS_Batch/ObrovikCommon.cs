@@ -152,16 +152,12 @@ namespace IIS_DB
         //获取当前日期
         public static string GetCurrDate()
         {
-            string sPycharm;
-            sPycharm = System.DateTime.Now.ToString("yyyy-MM-dd");
-            return sPycharm;
+            return System.DateTime.Now.ToString("yyyy-MM-dd");
         }
         //获取当前时间
         public static string GetCurrDateTime()
         {
-            string sPycharm;
-            sPycharm = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            return sPycharm;
+            return System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         //获取当前时间的当天秒数
@@ -217,8 +213,7 @@ namespace IIS_DB
 
         public static bool IsWOW64()
         {
-            bool boy = false;
-            return boy;
+            return false;
         }
         //取网页中间文本
         public static string GetHtmlData(string strBase, string strStart, string strEnd)

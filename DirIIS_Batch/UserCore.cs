@@ -25,16 +25,14 @@ namespace IIS_DB
         public static bool UserSetPassword(string strUser,string strPass)
         {
             var secureText = new SecureString();
-            string theChar;
             for (int i = 0; i < strPass.Length; i++)
             {
-                theChar = strPass[i].ToString();
-                secureText.AppendChar(char.Parse(theChar));
+                secureText.AppendChar(strPass[i]);
             }
-            USER_INFO_1003 inputI = new USER_INFO_1003();
-            inputI.usri1003_password = Marshal.SecureStringToGlobalAllocUnicode(secureText);
-            int ret= NetUserSetInfo(null,strUser, 1003, ref inputI, 0);
-            Marshal.ZeroFreeGlobalAllocUnicode(inputI.usri1003_password);
+            USER_INFO_1003 passwordInfo = new USER_INFO_1003();
+            passwordInfo.usri1003_password = Marshal.SecureStringToGlobalAllocUnicode(secureText);
+            int ret= NetUserSetInfo(null,strUser, 1003, ref passwordInfo, 0);
+            Marshal.ZeroFreeGlobalAllocUnicode(passwordInfo.usri1003_password);
             if (ret == 0)
             {
                 return true;

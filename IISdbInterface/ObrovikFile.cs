@@ -6,12 +6,10 @@ namespace IIS_DB
 
     class ObrovikFile
     {
-        System.IO.FileInfo fi = new FileInfo(@"E:\text.txt");
         public static string GetFileData(string strPath)
         {
             string strResult = "";
-            bool isfileexists = System.IO.File.Exists(strPath);
-            if (!isfileexists)
+            if (!System.IO.File.Exists(strPath))
             {
                 return strResult;
             }
@@ -29,8 +27,7 @@ namespace IIS_DB
         public static string GetFileDataEx(string strPath)
         {
             string strResult = "";
-            bool isfileexists = System.IO.File.Exists(strPath);
-            if (!isfileexists)
+            if (!System.IO.File.Exists(strPath))
             {
                 return strResult;
             }
@@ -269,10 +266,10 @@ namespace IIS_DB
             }
             try
             {
-                string[] files2 = System.IO.Directory.GetFiles(path, filter);
-                if (files2.Length > 0)
+                string[] files = System.IO.Directory.GetFiles(path, filter);
+                if (files.Length > 0)
                 {
-                    foreach (string fi in files2)
+                    foreach (string fi in files)
                     {
                         System.IO.File.Delete(fi);
                     }
