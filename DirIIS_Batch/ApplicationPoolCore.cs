@@ -60,7 +60,7 @@ namespace IIS_DB
         public bool POOL_CheckAppPoolExists(string strPoolName)
         {
 
-            return iisManager.ApplicationPools[strPoolName] == null ? false : true;
+            return iisManager.ApplicationPools[strPoolName] != null;
         }
         /// <summary>
         /// 列出所有应用程序池名称
@@ -80,15 +80,15 @@ namespace IIS_DB
             return strB.ToString();
         }
         //启用32bit
-        public string POOL_Enable32bit(string strPoolName, bool strEnable32)
+        public string POOL_Enable32bit(string strPoolName, bool bEnable32)
         {
-            ApplicationPool _pool = iisManager.ApplicationPools[strPoolName.ToLower()] as ApplicationPool;
+            ApplicationPool _pool = iisManager.ApplicationPools[strPoolName.ToLower()];
             if (_pool == null)
             {
                 return "程序池不存在";
             }
 
-            _pool.Enable32BitAppOnWin64 = strEnable32;
+            _pool.Enable32BitAppOnWin64 = bEnable32;
             return string.Empty;
         }
         /// <summary>
@@ -97,17 +97,17 @@ namespace IIS_DB
         /// <param name="strPoolName">应用程序池名称</param>
         /// <param name="strAspxVer">.net版本(1：v1.0；2、3：v2.0；4、5：v4.0)</param>
         /// <param name="isClassicMode">使用经典模式</param>
-        /// <param name="strSet32Bit">启用32位应用程序</param>
+        /// <param name="bSet32Bit">启用32位应用程序</param>
         /// <returns></returns>
-        public string POOL_Set(string strPoolName, string strAspxVer, bool isClassicMode, bool strSet32Bit)
+        public string POOL_Set(string strPoolName, string strAspxVer, bool isClassicMode, bool bSet32Bit)
         {
-            ApplicationPool _pool = iisManager.ApplicationPools[strPoolName.ToLower()] as ApplicationPool;
+            ApplicationPool _pool = iisManager.ApplicationPools[strPoolName.ToLower()];
             if (_pool == null)
             {
                 return "程序池不存在";
             }
 
-            _pool.Enable32BitAppOnWin64 = strSet32Bit;
+            _pool.Enable32BitAppOnWin64 = bSet32Bit;
             _pool.ManagedPipelineMode = isClassicMode ? ManagedPipelineMode.Classic : ManagedPipelineMode.Integrated;
             if (strAspxVer == "1")
             {

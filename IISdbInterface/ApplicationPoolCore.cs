@@ -75,24 +75,24 @@ namespace IIS_DB
             
         }
 
-        public String POOL_Enable32bit(String strPoolName, Boolean strEnable32) {
+        public String POOL_Enable32bit(String strPoolName, Boolean bEnable32) {
             ApplicationPool myPool = iisManager.ApplicationPools[strPoolName.ToLower()];
             if (myPool==null) {
                 return "程序池不存在";
             }
-            myPool.Enable32BitAppOnWin64 = strEnable32;
+            myPool.Enable32BitAppOnWin64 = bEnable32;
             return string.Empty;
         }
 
-        public string POOL_Set(String strPoolName, String strAspxVer, Boolean isClassicMode, Boolean strSet32Bit  )
+        public string POOL_Set(String strPoolName, String strAspxVer, Boolean isClassicMode, Boolean bSet32Bit  )
         {
             ApplicationPool myPool = iisManager.ApplicationPools[strPoolName.ToLower()];
             if (myPool == null)
             {
                 return "程序池不存在";
             }
-            myPool.Enable32BitAppOnWin64 = strSet32Bit;
-            myPool.ManagedPipelineMode = isClassicMode == true ? ManagedPipelineMode.Classic : ManagedPipelineMode.Integrated;
+            myPool.Enable32BitAppOnWin64 = bSet32Bit;
+            myPool.ManagedPipelineMode = isClassicMode ? ManagedPipelineMode.Classic : ManagedPipelineMode.Integrated;
             if (strAspxVer == "1")
             {
                 strAspxVer = "v1.0";
