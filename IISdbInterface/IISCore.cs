@@ -316,13 +316,11 @@ namespace IIS_DB
             strScriptType = strScriptType.Replace("-", "");
             strScriptType = strScriptType.Replace(".", "");
 
-            string strMimeType = strScriptType + "-map";
-            string strMimeTypeL = strMimeType;
-            strMimeTypeL = strMimeTypeL.ToLower();
+            string strHandlerName = strScriptType + "-map";
             strScriptType = "*." + strScriptType;
 
             string strResult = "";
-            string strPath = "";
+            string strName = "";
             Site site = iisManager.Sites[strSiteName];
             if (site == null)
             {
@@ -333,8 +331,8 @@ namespace IIS_DB
             ConfigurationElementCollection handlersAppCollection = handlersSection.GetCollection();
             for (int i = 0; i < handlersAppCollection.Count; i++)
             {
-                strPath = (string)handlersAppCollection[i].GetAttributeValue("name");
-                if (strPath == strMimeType)
+                strName = (string)handlersAppCollection[i].GetAttributeValue("name");
+                if (strName == strHandlerName)
                 {
                     handlersAppCollection.RemoveAt(i);
                 }
@@ -342,7 +340,7 @@ namespace IIS_DB
             if (strScriptProcessor.Length != 0)
             {
                 ConfigurationElement handerAppFile = handlersAppCollection.CreateElement("add");
-                handerAppFile["name"] = strMimeType;
+                handerAppFile["name"] = strHandlerName;
                 handerAppFile["path"] = strScriptType;
                 handerAppFile["modules"] = strModulesType;
                 if ("ServerSideIncludeModule" == strModulesType)
@@ -459,39 +457,39 @@ namespace IIS_DB
                 return "网站不存在";
             }
             Configuration config = iisManager.GetApplicationHostConfiguration();
-            ConfigurationSection serverCacheSection = config.GetSection("system.webServer/httpErrors", strSiteName);
-            ConfigurationElementCollection serverCacheCollection = serverCacheSection.GetCollection();
+            ConfigurationSection httpErrorsSection = config.GetSection("system.webServer/httpErrors", strSiteName);
+            ConfigurationElementCollection httpErrorsCollection = httpErrorsSection.GetCollection();
             if (str404.Length == 0)
             {
-                serverCacheSection["errorMode"] = "DetailedLocalOnly";
+                httpErrorsSection["errorMode"] = "DetailedLocalOnly";
                 strLanguagePath = "%SystemDrive%\\inetpub\\custerr";
                 str404 = "404.htm";
             }
             else
             {
-                serverCacheSection["errorMode"] = "Custom";
+                httpErrorsSection["errorMode"] = "Custom";
             }
             int count;
-            for (count = 0; count < serverCacheCollection.Count; count++)
+            for (count = 0; count < httpErrorsCollection.Count; count++)
             {
-                lgValue = Convert.ToInt64(serverCacheCollection[count].GetAttributeValue("statusCode"));
+                lgValue = Convert.ToInt64(httpErrorsCollection[count].GetAttributeValue("statusCode"));
                 if (lgValue == 404)
                 {
-                    serverCacheCollection.RemoveAt(count);
+                    httpErrorsCollection.RemoveAt(count);
                     break;
                 }
             }
 
-            ConfigurationElement cacheElement = serverCacheCollection.CreateElement("error");
-            cacheElement["statusCode"] = 404;
-            cacheElement["subStatusCode"] = "-1";
-            cacheElement["responseMode"] = "File";
-            cacheElement["path"] = str404;
+            ConfigurationElement errorElement = httpErrorsCollection.CreateElement("error");
+            errorElement["statusCode"] = 404;
+            errorElement["subStatusCode"] = "-1";
+            errorElement["responseMode"] = "File";
+            errorElement["path"] = str404;
             if (strLanguagePath.Length != 0)
             {
-                cacheElement["prefixLanguageFilePath"] = strLanguagePath;
+                errorElement["prefixLanguageFilePath"] = strLanguagePath;
             }
-            serverCacheCollection.Add(cacheElement);
+            httpErrorsCollection.Add(errorElement);
             return strResult;
         }
         //设置网站URL 301重定向
@@ -509,20 +507,20 @@ namespace IIS_DB
                 return "网站不存在";
             }
             Configuration config = iisManager.GetApplicationHostConfiguration();
-            ConfigurationSection directoryBrowseSection = config.GetSection("system.webServer/httpRedirect", strSiteName);
+            ConfigurationSection httpRedirectSection = config.GetSection("system.webServer/httpRedirect", strSiteName);
             if (str301.Length == 0)
             {
-                directoryBrowseSection["enabled"] = false;
-                directoryBrowseSection["destination"] = "";
-                directoryBrowseSection["exactDestination"] = false;
-                directoryBrowseSection["httpResponseStatus"] = "Found";
+                httpRedirectSection["enabled"] = false;
+                httpRedirectSection["destination"] = "";
+                httpRedirectSection["exactDestination"] = false;
+                httpRedirectSection["httpResponseStatus"] = "Found";
             }
             else
             {
-                directoryBrowseSection["enabled"] = true;
-                directoryBrowseSection["destination"] = str301;
-                directoryBrowseSection["exactDestination"] = true;
-                directoryBrowseSection["httpResponseStatus"] = "Permanent";
+                httpRedirectSection["enabled"] = true;
+                httpRedirectSection["destination"] = str301;
+                httpRedirectSection["exactDestination"] = true;
+                httpRedirectSection["httpResponseStatus"] = "Permanent";
             }
             return strResult;
         }
@@ -553,9 +551,9 @@ namespace IIS_DB
             {
                 try
                 {
-                    ConfigurationElement cacheElement = defaultDocumentCollection.CreateElement("add");
-                    cacheElement["value"] = valList[i].Trim();
-                    defaultDocumentCollection.Add(cacheElement);
+                    ConfigurationElement docElement = defaultDocumentCollection.CreateElement("add");
+                    docElement["value"] = valList[i].Trim();
+                    defaultDocumentCollection.Add(docElement);
                 }
                 catch (System.Exception)
                 {
@@ -636,9 +634,9 @@ namespace IIS_DB
                 return "网站" + strSiteName + "不存在";
             }
             Configuration config = iisManager.GetApplicationHostConfiguration();
-            ConfigurationSection directoryBrowseSection = config.GetSection("system.webServer/security/ipSecurity", strSiteName);
-            ConfigurationElementCollection serverCacheCollection = directoryBrowseSection.GetCollection();
-            serverCacheCollection.Clear();
+            ConfigurationSection ipSecuritySection = config.GetSection("system.webServer/security/ipSecurity", strSiteName);
+            ConfigurationElementCollection ipSecurityCollection = ipSecuritySection.GetCollection();
+            ipSecurityCollection.Clear();
             for (int i = 0; i < valList.Count; i++)
             {
                 int nIndex = valList[i].IndexOf(':');
@@ -668,21 +666,21 @@ namespace IIS_DB
                 {
                     try
                     {
-                        ConfigurationElement cacheElement = serverCacheCollection.CreateElement("add");
-                        cacheElement["ipAddress"] = strIpSave;
-                        cacheElement["allowed"] = strAllowFlag;
+                        ConfigurationElement ipElement = ipSecurityCollection.CreateElement("add");
+                        ipElement["ipAddress"] = strIpSave;
+                        ipElement["allowed"] = strAllowFlag;
                         if (strIpMask.Length != 0)
                         {
-                            cacheElement["subnetMask"] = strIpMask;
+                            ipElement["subnetMask"] = strIpMask;
                         }
-                        serverCacheCollection.Add(cacheElement);
+                        ipSecurityCollection.Add(ipElement);
                     }
                     catch (System.Exception)
                     {
                     }
                 }
             }
-            serverCacheCollection["allowUnlisted"] = strIpAllowAll;
+            ipSecurityCollection["allowUnlisted"] = strIpAllowAll;
             return strResult;
         }
 
