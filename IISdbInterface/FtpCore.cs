@@ -193,24 +193,24 @@ namespace IIS_DB
                 using (ServerManager serverManager = ServerManager.OpenRemote("localhost"))
                 {
                     Configuration config = serverManager.GetApplicationHostConfiguration();
-                    ConfigurationSection ipSecuritySection = config.GetSection("system.ftpServer/security/authorization", strFtpSite + "/" + strFtpUser);
-                    ConfigurationElementCollection ipAuthoCollection = ipSecuritySection.GetCollection();
+                    ConfigurationSection authorizationSection = config.GetSection("system.ftpServer/security/authorization", strFtpSite + "/" + strFtpUser);
+                    ConfigurationElementCollection authorizationCollection = authorizationSection.GetCollection();
 
                     //清除原来的
-                    ipAuthoCollection.Clear();
+                    authorizationCollection.Clear();
 
                     //匿名用户
-                    ConfigurationElement authoRemove = ipAuthoCollection.CreateElement("remove");
+                    ConfigurationElement authoRemove = authorizationCollection.CreateElement("remove");
                     authoRemove["users"] = "*";
                     authoRemove["roles"] = "";
                     authoRemove["permissions"] = "Read";
-                    ipAuthoCollection.Add(authoRemove);
+                    authorizationCollection.Add(authoRemove);
 
-                    ConfigurationElement authoNew = ipAuthoCollection.CreateElement("add");
+                    ConfigurationElement authoNew = authorizationCollection.CreateElement("add");
                     authoNew["accessType"] = "Allow";
                     authoNew["users"] = strFtpUser;
                     authoNew["permissions"] = "Read, Write";
-                    ipAuthoCollection.Add(authoNew);
+                    authorizationCollection.Add(authoNew);
 
 
                     //保存
@@ -486,22 +486,22 @@ namespace IIS_DB
 
             try
             {
-                DirectoryEntry tmpFtpUserEntity = new DirectoryEntry("IIS://localhost/MSFTPSVC/" + strFtpSite + "/Root");
-                DirectoryEntries ftpSiteVdir = tmpFtpUserEntity.Children;
-                DirectoryEntry calleeNewEntity = ftpSiteVdir.Add(strFtpUser, tmpFtpUserEntity.SchemaClassName.ToString());
+                DirectoryEntry ftpRootEntity = new DirectoryEntry("IIS://localhost/MSFTPSVC/" + strFtpSite + "/Root");
+                DirectoryEntries ftpSiteVdir = ftpRootEntity.Children;
+                DirectoryEntry newVdirEntity = ftpSiteVdir.Add(strFtpUser, ftpRootEntity.SchemaClassName.ToString());
 
-                calleeNewEntity.CommitChanges();
+                newVdirEntity.CommitChanges();
 
                 if (Directory.Exists(strFtpPath) == false)
                 {
                     Directory.CreateDirectory(strFtpPath);
                 }
-                calleeNewEntity.Properties["Path"].Value = strFtpPath;//指定访问目录
-                calleeNewEntity.Properties["AccessRead"][0] = true; //允许下载
-                calleeNewEntity.Properties["AccessWrite"][0] = true;//允许上传
+                newVdirEntity.Properties["Path"].Value = strFtpPath;//指定访问目录
+                newVdirEntity.Properties["AccessRead"][0] = true; //允许下载
+                newVdirEntity.Properties["AccessWrite"][0] = true;//允许上传
 
-                calleeNewEntity.CommitChanges();
-                tmpFtpUserEntity.Dispose();
+                newVdirEntity.CommitChanges();
+                ftpRootEntity.Dispose();
 
                 #region 增加IP安全设置
 
@@ -528,11 +528,11 @@ namespace IIS_DB
                             obj[ii] = s;
                             ii++;
                         }
-                        ObrovikCommon.ObrovikIis6SetIp(calleeNewEntity, bwhiteList, obj);
+                        ObrovikCommon.ObrovikIis6SetIp(newVdirEntity, bwhiteList, obj);
                     }
                     else
                     {
-                        ObrovikCommon.ObrovikIis6SetIp(calleeNewEntity, bwhiteList, null);
+                        ObrovikCommon.ObrovikIis6SetIp(newVdirEntity, bwhiteList, null);
                     }
                 }
                 catch (Exception ex)
@@ -542,14 +542,12 @@ namespace IIS_DB
 
                 #endregion
 
-                string strRet = "";
-                return strRet;
+                return "";
 
             }
             catch (Exception ex)
             {
-                string strRet = ex.Message.ToString();
-                return strRet;
+                return ex.Message.ToString();
             }
         }
 
