@@ -767,7 +767,7 @@ namespace IIS_DB
         }
         #endregion
 
-        #region 新功能接口
+        #region 创建/编辑站点
         //创建一个站点，完成站点所有基本设置
         public string SITE_CreateSite(string strSiteName, string strUser, string strPass, string strPath,
             string strPoolName, string strIisid)

@@ -439,7 +439,7 @@ namespace IIS_DB
                 strRet += "{\"site\":[";
                 if (iisManager != null)
                 {
-                    bool bNo = false;
+                    bool bFirst = false;
                     for (int i = 0; i < iisManager.Sites.Count; i++)
                     {
                         Microsoft.Web.Administration.Site oSite = iisManager.Sites[i];
@@ -474,13 +474,13 @@ namespace IIS_DB
                             }
                         }
 
-                        if (bNo)
+                        if (bFirst)
                         {
                             strRet += ",";
                         }
                         else
                         {
-                            bNo = true;
+                            bFirst = true;
                         }
 
                         strRet += "{";
@@ -551,15 +551,15 @@ namespace IIS_DB
                         //获取站点绑定信息  
                         strRet += "\"bind\":[";
                         int iBindCount = iisManager.Sites[strSiteName].Bindings.Count;
-                        bool bbn = false;
+                        bool bFirstBind = false;
                         for (int s = 0; s < iBindCount; s++)
                         {
-                            if (bbn)
+                            if (bFirstBind)
                             {
                                 strRet += ",";
                             }
                             strRet += "{";
-                            bbn = true;
+                            bFirstBind = true;
                             Microsoft.Web.Administration.Binding oBind = iisManager.Sites[strSiteName].Bindings[s];
                             if (oBind.EndPoint != null)
                             {
@@ -744,7 +744,7 @@ namespace IIS_DB
                 strRet += "{\"site\":[";
                 if (iisManager != null)
                 {
-                    bool bNo = false;
+                    bool bFirst = false;
                     for (int i = 0; i < iisManager.Sites.Count; i++)
                     {
                         string strSiteName = (iisManager.Sites[i]).Name;
@@ -766,13 +766,13 @@ namespace IIS_DB
                             continue;
                         }
 
-                        if (bNo)
+                        if (bFirst)
                         {
                             strRet += ",";
                         }
                         else
                         {
-                            bNo = true;
+                            bFirst = true;
                         }
 
                         strRet += "{";
@@ -867,7 +867,7 @@ namespace IIS_DB
         }
         #endregion
 
-        #region 测试区域-----------------------
+        #region 创建站点
         //内部函数
         //iis的FTP没有IP安全项设置
         //strUser创建的FTP用户
@@ -975,7 +975,7 @@ namespace IIS_DB
                     return "不安全的路径";
                 }
                 strRet += ObrovikSiteCreate(strSiteName, strUser, strPass, strPath, strPoolName, "");
-                strRet += OBROVIK_FtpEditVdir(strUser, strPass, strRootPath, "", "1", "FTP_OBROVIK");//根据需求添加新参数时
+                strRet += OBROVIK_FtpEditVdir(strUser, strPass, strRootPath, "", "1", "FTP_OBROVIK");
                 strRet += ObrovikSiteEdit(strSiteName, strUser, strPass, strPath, strRootPath, strScript, strPhpPath,
                     strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, 
                     strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
@@ -1078,7 +1078,7 @@ namespace IIS_DB
                     return "不安全的路径";
                 }
                 strRet += ObrovikSiteCreate(strSiteName, strUser, strPass, strPath, strPoolName, "");
-                strRet += OBROVIK_FtpEditVdir(strUser, strPass, strRootPath, "", "1", "FTP_OBROVIK");//根据需求添加新参数时
+                strRet += OBROVIK_FtpEditVdir(strUser, strPass, strRootPath, "", "1", "FTP_OBROVIK");
                 strRet += ObrovikSiteEdit(strSiteName, strUser, strPass, strPath, strRootPath, strScript, strPhpPath,
                     strAspxVer, strPoolName, strPoolClassicMode, strPool32Bit, strDomains, strDefaultDoc, strRedir301, 
                     strErr404, strIisLinkNum, strBandWidth, strSpace, strIpContent, strIpAllowAll, strIsSubSite);
@@ -1117,7 +1117,7 @@ namespace IIS_DB
             return strRet;
         }
 
-        #region 创建程序池一级API（已经放入创建网站中）
+        #region 创建程序池一级API
         // strPoolName	程序池名
         // NETVersion	ASP.NET 版本
         // enable32BitAppOnWin64	启用32位应用程序
